@@ -2,6 +2,48 @@ namespace ObveRio
 {
 
     /// <summary>
+    /// Dispatch-only source interface of the key's events; the GUID must match the one the event
+    /// provider looks up, or the connection point rejects the sink.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComImportAttribute()]
+    [global::System.Runtime.InteropServices.GuidAttribute("24642686-4E2A-410B-91A0-468AFEC226CF")]
+    [global::System.Runtime.InteropServices.TypeLibTypeAttribute(global::System.Runtime.InteropServices.TypeLibTypeFlags.FDispatchable)]
+    [global::System.Runtime.InteropServices.InterfaceTypeAttribute(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+    public interface _IKeyEvents
+    {
+        [global::System.Runtime.InteropServices.DispIdAttribute(1)]
+        [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig | global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        void OnKeyEventChange([global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.BStr)] string KeyEvent, [global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.BStr)] string CertSN, [global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.BStr)] string ErrorMsg, int UIRet);
+    }
+
+    [global::System.Runtime.InteropServices.ComVisibleAttribute(false)]
+    public delegate void _IKeyEvents_OnKeyEventChangeEventHandler(string KeyEvent, string CertSN, string ErrorMsg, int UIRet);
+
+    /// <summary>
+    /// Managed event view of _IKeyEvents; the runtime creates the provider named here for the COM
+    /// object whose event is subscribed.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComEventInterfaceAttribute(typeof(_IKeyEvents), typeof(_IKeyEvents_EventProvider))]
+    [global::System.Runtime.InteropServices.ComVisibleAttribute(false)]
+    public interface _IKeyEvents_Event
+    {
+        event _IKeyEvents_OnKeyEventChangeEventHandler OnKeyEventChange;
+    }
+
+    /// <summary>
+    /// The provider's add_ and remove_ methods can't implement a C# event, so the event is
+    /// implemented here and forwards to them.
+    /// </summary>
+    internal sealed partial class _IKeyEvents_EventProvider
+    {
+        event _IKeyEvents_OnKeyEventChangeEventHandler _IKeyEvents_Event.OnKeyEventChange
+        {
+            add { this.add_OnKeyEventChange(value); }
+            remove { this.remove_OnKeyEventChange(value); }
+        }
+    }
+
+    /// <summary>
     /// Hidden sink that receives key events from native code and forwards each one, with its
     /// arguments unchanged, to a single managed delegate.
     /// </summary>
@@ -129,5 +171,16 @@ namespace ObveRio
         [global::System.Runtime.InteropServices.DispIdAttribute(6)]
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         void UnregisterComponent([global::System.Runtime.InteropServices.InAttribute()] [global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.BStr)] string bstrCLSID);
+    }
+
+    /// <summary>
+    /// Coclass interface of the registrar; creating it creates a CompRegClass.
+    /// </summary>
+    [global::System.Runtime.InteropServices.ComImportAttribute()]
+    [global::System.Runtime.InteropServices.GuidAttribute("A817E7A2-43FA-11D0-9E44-00AA00B6770A")]
+    [global::System.Runtime.InteropServices.CoClassAttribute(typeof(CompRegClass))]
+    public interface CompReg
+        : IComponentRegistrar
+    {
     }
 }

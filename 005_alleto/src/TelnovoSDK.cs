@@ -229,7 +229,7 @@ namespace alleto
             }
             CertificateClass cc = new CertificateClass();
             cc.CreateFromStream(selectedCertBase64);
-            X509Certificate2 c2 = new X509Certificate2(Encoding.UTF8.GetBytes(selectedCertBase64));
+            X509Certificate2 c2 = new X509Certificate2(Convert.FromBase64String(selectedCertBase64));
             if (bstrInfoType.Equals("SerialNumber"))
             {
                 pbstrInfoContent = cc.SerialNumber;
