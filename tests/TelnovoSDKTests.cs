@@ -13,6 +13,7 @@ public class TelnovoSDKTests
     private static readonly X509Certificate2 personal = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "keys", "personal.pfx"), "");
     private static readonly string personalBase64 = Convert.ToBase64String(personal.RawData);
     private const string PersonalDN = "C=CN, SN=110101199001011234, OU=Personal, CN=Zhang San";
+    private static readonly string enterpriseBase64 = Convert.ToBase64String(new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "keys", "enterprise.pfx"), "").RawData);
     private readonly string dir = Path.Combine(Path.GetTempPath(), "TelnovoSDKTests-" + Guid.NewGuid());
 
     static TelnovoSDKTests()
@@ -53,6 +54,17 @@ public class TelnovoSDKTests
         Assert.Equal(personalBase64, cert);
         TelnovoSDK.SelectCert("Nobody", "", "", "", 0, out cert);
         Assert.Equal("", cert);
+
+        // * stands for every certificate.
+        TelnovoSDK.SelectCert("*", "*", "*", "", 2, out cert);
+        Assert.Equal(personalBase64, cert);
+
+        // A provider list keeps the certificates of the providers it names.
+        string csp = ((PTALib.ICertificate)new PTALib.iTrusPTAExtClass().MyCertificates[2]).CSP;
+        TelnovoSDK.SelectCert("Personal", "", "", "|Other CSP|", 0, out cert);
+        Assert.Equal("", cert);
+        TelnovoSDK.SelectCert("Personal", "", "", "|Other CSP|" + csp + "|", 0, out cert);
+        Assert.Equal(personalBase64, cert);
     }
 
     [Fact]
@@ -98,6 +110,9 @@ public class TelnovoSDKTests
         TelnovoSDK.VerifySignData("other", signature, true, out dn);
         Assert.Equal("", dn);
         Assert.Equal("签名验证失败.", LastError());
+        TelnovoSDK.VerifySignData("other", signature, false, out dn);
+        Assert.Equal("", dn);
+        Assert.Equal("签名验证失败.", LastError());
 
         TelnovoSDK.GetDataInfo(signature, 1, out info);
         Assert.Equal("hello 你好", info);
@@ -106,6 +121,12 @@ public class TelnovoSDKTests
         TelnovoSDK.GetDataInfo(signature, 3, out info);
         Assert.Equal("", info);
         Assert.Equal("数据类型不匹配！", LastError());
+
+        // A certificate set by the caller signs from then on.
+        TelnovoSDK.setSelectedCert(enterpriseBase64, 0);
+        TelnovoSDK.SignData("hello", out signature);
+        TelnovoSDK.VerifySignData("hello", signature, false, out dn);
+        Assert.Equal("C=CN, SN=91110000MA01234567, OU=Organizational, CN=Test Company Ltd", dn);
     }
 
     [Fact]
@@ -137,6 +158,12 @@ public class TelnovoSDKTests
         TelnovoSDK.VerifySignFile(twice, restored, out dn);
         Assert.Equal(PersonalDN + "&&&" + PersonalDN, dn);
         Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(restored));
+
+        // An outer signature that does not hold the signed file: no signer is given, not even the inner one.
+        File.WriteAllText(twice, File.ReadLines(signed).First() + "\r\n" + File.ReadAllText(signed));
+        TelnovoSDK.VerifySignFile(twice, restored, out dn);
+        Assert.Equal("", dn);
+        Assert.Equal("文件签名验证失败！！！", LastError());
 
         File.AppendAllText(signed, "changed");
         TelnovoSDK.VerifySignFile(signed, restored, out dn);

@@ -84,23 +84,32 @@ namespace alleto
                     Log.WriteLog("=============================");
                     string subject = iCert.Subject;
 
-                    if (string.IsNullOrEmpty(bstrSubjectDNFilter) || subject.Contains(bstrSubjectDNFilter))
+                    if (string.IsNullOrEmpty(bstrSubjectDNFilter) || bstrSubjectDNFilter.Equals("*") || subject.Contains(bstrSubjectDNFilter))
                     {
                         string issuer = iCert.Issuer;
-                        if (string.IsNullOrEmpty(bstrIssuerDNFilter) || issuer.Contains(bstrIssuerDNFilter))
+                        if (string.IsNullOrEmpty(bstrIssuerDNFilter) || bstrIssuerDNFilter.Equals("*") || issuer.Contains(bstrIssuerDNFilter))
                         {
                             string serialNumber = iCert.SerialNumber;
-                            if (string.IsNullOrEmpty(bstrSerialNumFilter) || serialNumber.Equals(bstrSerialNumFilter))
+                            if (string.IsNullOrEmpty(bstrSerialNumFilter) || bstrSerialNumFilter.Equals("*") || serialNumber.Equals(bstrSerialNumFilter))
                             {
                                 string csp = iCert.CSP;
 
                                 string[] providerArr = bstrCSPName.Split('|');
+                                bool cspFound = true;
                                 foreach (var provider in providerArr)
                                 {
                                     if (!string.IsNullOrEmpty(provider))
                                     {
-                                        provider.Equals(csp);
+                                        cspFound = provider.Equals(csp);
+                                        if (cspFound)
+                                        {
+                                            break;
+                                        }
                                     }
+                                }
+                                if (!cspFound)
+                                {
+                                    continue;
                                 }
 
                                 if (lCertType == 1)
@@ -399,6 +408,7 @@ namespace alleto
                     else
                     {
                         errorMsg = "文件签名验证失败！！！";
+                        pbstrCertDN = "";
                         break;
                     }
                 }
@@ -419,21 +429,23 @@ namespace alleto
             sw.Write("-----END SIGNATURE-----\r\n");
             sw.Flush();
             sw.Close();
-            FileStream fsr = new FileStream(oriFilePath, FileMode.Open);
-            FileStream fsw = File.Open(destFilePath, FileMode.Append);
-            byte[] bytes = new byte[1024000];
-            while (true)
+            using (FileStream fsr = new FileStream(oriFilePath, FileMode.Open))
+            using (FileStream fsw = File.Open(destFilePath, FileMode.Append))
             {
-                int retRead = fsr.Read(bytes, 0, bytes.Length);
-                if (retRead <= 0)
+                byte[] bytes = new byte[1024000];
+                while (true)
                 {
-                    break;
+                    int retRead = fsr.Read(bytes, 0, bytes.Length);
+                    if (retRead <= 0)
+                    {
+                        break;
+                    }
+                    fsw.Write(bytes, 0, retRead);
                 }
-                fsw.Write(bytes, 0, retRead);
+                fsw.Flush();
+                fsw.Close();
+                fsr.Close();
             }
-            fsw.Flush();
-            fsw.Close();
-            fsr.Close();
         }
 
         //还原最原始的附件文件
@@ -445,28 +457,30 @@ namespace alleto
                 signSize += Encoding.UTF8.GetBytes(sg).Length;
                 signSize += 2;
             }
-            FileStream fs = new FileStream(bstrSignedFile, FileMode.Open);
-            FileStream fsWrite = System.IO.File.Open(bstrSourceFile, FileMode.Create);
-            long fileLength = fs.Length;
-            if (signSize > 0)
+            using (FileStream fs = new FileStream(bstrSignedFile, FileMode.Open))
+            using (FileStream fsWrite = System.IO.File.Open(bstrSourceFile, FileMode.Create))
             {
-                byte[] buffer = new byte[signSize];
-                fs.Read(buffer, 0, signSize);
-                buffer = null;
-            }
-            byte[] bytes = new byte[1024000];
-            while (true)
-            {
-                int retRead = fs.Read(bytes, 0, bytes.Length);
-                if (retRead <= 0)
+                long fileLength = fs.Length;
+                if (signSize > 0)
                 {
-                    break;
+                    byte[] buffer = new byte[signSize];
+                    fs.Read(buffer, 0, signSize);
+                    buffer = null;
                 }
-                fsWrite.Write(bytes, 0, retRead);
-                fsWrite.Flush();
+                byte[] bytes = new byte[1024000];
+                while (true)
+                {
+                    int retRead = fs.Read(bytes, 0, bytes.Length);
+                    if (retRead <= 0)
+                    {
+                        break;
+                    }
+                    fsWrite.Write(bytes, 0, retRead);
+                    fsWrite.Flush();
+                }
+                fs.Close();
+                fsWrite.Close();
             }
-            fs.Close();
-            fsWrite.Close();
         }
 
         //还原附件文件（移除最后一可签名）
@@ -582,7 +596,15 @@ namespace alleto
             try
             {
                 Pkcs7 pkcs7 = new Pkcs7(bstrSignature);
-                pbstrCertDN = pkcs7.verify().subject();
+                topesa.topesa.Certificate signer = pkcs7.verify();
+                if (msg.Equals(GetInstanceField(typeof(Pkcs7), pkcs7, "contentMsg")))
+                {
+                    pbstrCertDN = signer.subject();
+                }
+                else
+                {
+                    errorMsg = "签名验证失败.";
+                }
             }
             catch (Exception e7)
             {
@@ -752,19 +774,20 @@ namespace alleto
 
 
                     Log.WriteLog("开始使用SM4对文件[" + bstrSourceFilePath + "]进行加密");
-                    FileStream fsWrite = File.Create(bstrEncryptedFilePath);
+                    using (FileStream fsWrite = File.Create(bstrEncryptedFilePath))
+                    {
+                        byte[] sourceBytes = System.IO.File.ReadAllBytes(bstrSourceFilePath);
 
-                    byte[] sourceBytes = System.IO.File.ReadAllBytes(bstrSourceFilePath);
+                        Log.WriteLog("文件读取大小:" + sourceBytes.Length);
 
-                    Log.WriteLog("文件读取大小:" + sourceBytes.Length);
+                        byte[] destBytes = sm4.Encrypt_ECB(sourceBytes);
+                        Log.WriteLog("文件加密成功:" + destBytes.Length);
+                        fsWrite.Write(destBytes, 0, destBytes.Length);
 
-                    byte[] destBytes = sm4.Encrypt_ECB(sourceBytes);
-                    Log.WriteLog("文件加密成功:" + destBytes.Length);
-                    fsWrite.Write(destBytes, 0, destBytes.Length);
-
-                    EncryptData(fileKey, selectedCertBase64, out pstrEnvelope);
-                    Log.WriteLog("文件SM4加密成功!!!");
-                    fsWrite.Close();
+                        EncryptData(fileKey, selectedCertBase64, out pstrEnvelope);
+                        Log.WriteLog("文件SM4加密成功!!!");
+                        fsWrite.Close();
+                    }
                 }
             }
             catch (Exception e2)
@@ -830,6 +853,10 @@ namespace alleto
         {
             selectedCertBase64 = certBase64;
             selectIndex = index;
+            if (!string.IsNullOrEmpty(certBase64))
+            {
+                topCert = new topesa.topesa.Certificate(certBase64);
+            }
         }
 
         private static void DecryptOldFile(string bstrEncryptFilePath, string bstrSourceFilePath, string bstrEncryptedKey, out bool pbSuccess)
