@@ -35,9 +35,9 @@ using System.Threading;
         private void Init()
         {
             IConnectionPoint tempConnectionPoint = null;
-            Guid tempGuid = new Guid(new byte[] {0x86, 0x26, 0x64, 0x24, 0x2A, 0x4E, 0xB, 0x41, 0x91, 0xA0, 0x46, 0x8A, 0xFE, 0xC2, 0x26, 0xCF});
+            Guid tempGuid = typeof(_IKeyEvents).GUID;
             m_ConnectionPointContainer.FindConnectionPoint(ref tempGuid, out tempConnectionPoint);
-            m_ConnectionPoint = ((IConnectionPoint)(tempConnectionPoint));
+            m_ConnectionPoint = tempConnectionPoint;
             m_aEventSinkHelpers = new ArrayList();
         }
         
@@ -108,9 +108,9 @@ System.Threading.Monitor.Exit(this);
         /// <summary>
         ///Constructor for the EventProvider object.
         /// </summary>
-        public _IKeyEvents_EventProvider(object obj0)
+        public _IKeyEvents_EventProvider(object connectionPointContainer)
         {
-            m_ConnectionPointContainer = ((IConnectionPointContainer)(obj0));
+            m_ConnectionPointContainer = ((IConnectionPointContainer)(connectionPointContainer));
         }
         
         /// <summary>

@@ -19,12 +19,12 @@ namespace ZenveTec
         private void Init()
         {
             System.Runtime.InteropServices.ComTypes.IConnectionPoint pConnectionPoint = null;
-            System.Guid tmpGuid = new System.Guid(new byte[] { 0x76, 0x2d, 0xc5, 0xbf, 0xe5, 0x49, 0xdd, 0x42, 0x96, 0xeb, 0x50, 0xe1, 0x93, 0x78, 0x53, 0xa6 });
+            System.Guid tmpGuid = typeof(ZenveTec._DGGZYKeyOcxEvents).GUID;
 
             // Init runs on the first add and after the last sink is removed, and looks up the
-            // connection point by the interface id built above.
+            // connection point by the event interface's id.
             m_ConnectionPointContainer.FindConnectionPoint(ref tmpGuid, out pConnectionPoint);
-            m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pConnectionPoint;
+            m_ConnectionPoint = pConnectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
@@ -62,13 +62,13 @@ namespace ZenveTec
                     int nCntSinks = m_aEventSinkHelpers.Count;
                     for (int nCntr = 0; nCntr < nCntSinks; nCntr++)
                     {
-                        ZenveTec._DGGZYKeyOcxEvents_SinkHelper spTmp = (ZenveTec._DGGZYKeyOcxEvents_SinkHelper)(m_aEventSinkHelpers[nCntr]);
-                        if (null != spTmp.m_Event_DevChangeDelegate)
+                        ZenveTec._DGGZYKeyOcxEvents_SinkHelper spSinkHelper = (ZenveTec._DGGZYKeyOcxEvents_SinkHelper)(m_aEventSinkHelpers[nCntr]);
+                        if (null != spSinkHelper.m_Event_DevChangeDelegate)
                         {
-                            if (spTmp.m_Event_DevChangeDelegate.Equals(eventHandler))
+                            if (spSinkHelper.m_Event_DevChangeDelegate.Equals(eventHandler))
                             {
                                 m_aEventSinkHelpers.RemoveAt(nCntr);
-                                m_ConnectionPoint.Unadvise(spTmp.m_dwCookie);
+                                m_ConnectionPoint.Unadvise(spSinkHelper.m_dwCookie);
                                 // The count was taken before RemoveAt, so a value of one means the
                                 // last sink just went and the connection point can be released.
                                 if (nCntSinks <= 1)

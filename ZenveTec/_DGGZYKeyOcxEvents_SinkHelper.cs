@@ -19,11 +19,11 @@ namespace ZenveTec
         /// Called by the COM connection point for each device notice; with no delegate set the
         /// notice is ignored.
         /// </summary>
-        public void Event_DevChange(byte a, string b, string c, string d)
+        public void Event_DevChange(byte isInsert, string pid, string vid, string remark)
         {
             if (null != m_Event_DevChangeDelegate)
             {
-                m_Event_DevChangeDelegate(a, b, c, d);
+                m_Event_DevChangeDelegate(isInsert, pid, vid, remark);
                 return;
             }
         }
