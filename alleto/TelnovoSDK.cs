@@ -35,9 +35,9 @@ namespace alleto
             {
                 topesa.topesa.TCA.config(initStr);
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                Console.WriteLine(e1.StackTrace);
+                Console.WriteLine(e.StackTrace);
             }
         }
 
@@ -114,23 +114,23 @@ namespace alleto
 
                                 if (lCertType == 1)
                                 {
-                                    if (((int)iCert.KeyUsage & 128) != 128)
+                                    if (((X509KeyUsageFlags)iCert.KeyUsage & X509KeyUsageFlags.DigitalSignature) != X509KeyUsageFlags.DigitalSignature)
                                     {
                                         continue;
                                     }
                                 }
                                 else if (lCertType == 2)
                                 {
-                                    bool notValid = false, notValid2 = false;
-                                    if (((int)iCert.KeyUsage & 16) != 16)
+                                    bool noDataEncipherment = false, noKeyEncipherment = false;
+                                    if (((X509KeyUsageFlags)iCert.KeyUsage & X509KeyUsageFlags.DataEncipherment) != X509KeyUsageFlags.DataEncipherment)
                                     {
-                                        notValid = true;
+                                        noDataEncipherment = true;
                                     }
-                                    if (((int)iCert.KeyUsage & 32) != 32)
+                                    if (((X509KeyUsageFlags)iCert.KeyUsage & X509KeyUsageFlags.KeyEncipherment) != X509KeyUsageFlags.KeyEncipherment)
                                     {
-                                        notValid2 = true;
+                                        noKeyEncipherment = true;
                                     }
-                                    if (notValid && notValid2)
+                                    if (noDataEncipherment && noKeyEncipherment)
                                     {
                                         continue;
                                     }
@@ -160,20 +160,20 @@ namespace alleto
                 else
                 {
                     Log.WriteLog("--> windows 多证书选择开始....");
-                    X509Certificate2Collection cc = new X509Certificate2Collection();
+                    X509Certificate2Collection certCollection = new X509Certificate2Collection();
                     foreach (var item in list)
                     {
                         byte[] bytes = Convert.FromBase64String(item.GetEncodedCert(CERT_ENCODING.CERT_ENCODING_PEM).Replace("-----BEGIN CERTIFICATE-----", "").Replace("-----END CERTIFICATE-----", ""));
-                        X509Certificate2 c = new X509Certificate2(bytes);
-                        cc.Add(c);
+                        X509Certificate2 x509Cert = new X509Certificate2(bytes);
+                        certCollection.Add(x509Cert);
                     }
                     Log.WriteLog("--> 准备windows证书选择UI");
-                    X509Certificate2Collection scollection = X509Certificate2UI.SelectFromCollection(cc, "证书选择", "请选择需要的数字证书", X509SelectionFlag.SingleSelection);
+                    X509Certificate2Collection selectedCollection = X509Certificate2UI.SelectFromCollection(certCollection, "证书选择", "请选择需要的数字证书", X509SelectionFlag.SingleSelection);
                     Log.WriteLog("--> 选择证书成功.");
-                    if (scollection.Count == 1)
+                    if (selectedCollection.Count == 1)
                     {
                         Log.WriteLog("--> 处理选择的证书(.NET).");
-                        X509Certificate2 cert = scollection[0];
+                        X509Certificate2 cert = selectedCollection[0];
                         selectedCertBase64 = Convert.ToBase64String(cert.RawData);
                         pbstrBase64CertContent = selectedCertBase64;
 
@@ -200,12 +200,12 @@ namespace alleto
                     topCert = new topesa.topesa.Certificate(selectedCertBase64);
                 }
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                Log.WriteLog("--> 发生错误；" + e1);
-                Log.WriteLog(e1.Message);
-                errorMsg = e1.Message;
-                throw e1;
+                Log.WriteLog("--> 发生错误；" + e);
+                Log.WriteLog(e.Message);
+                errorMsg = e.Message;
+                throw e;
             }
         }
         /// <summary>
@@ -236,36 +236,36 @@ namespace alleto
                 pbstrInfoContent = "";
                 return;
             }
-            CertificateClass cc = new CertificateClass();
-            cc.CreateFromStream(selectedCertBase64);
-            X509Certificate2 c2 = new X509Certificate2(Convert.FromBase64String(selectedCertBase64));
+            CertificateClass cert = new CertificateClass();
+            cert.CreateFromStream(selectedCertBase64);
+            X509Certificate2 x509Cert = new X509Certificate2(Convert.FromBase64String(selectedCertBase64));
             if (bstrInfoType.Equals("SerialNumber"))
             {
-                pbstrInfoContent = cc.SerialNumber;
+                pbstrInfoContent = cert.SerialNumber;
             }
             else if (bstrInfoType.Equals("SignAlgorithm"))
             {
-                pbstrInfoContent = c2.SignatureAlgorithm.Value;
+                pbstrInfoContent = x509Cert.SignatureAlgorithm.Value;
             }
             else if (bstrInfoType.Equals("CertTimeFrom"))
             {
-                pbstrInfoContent = cc.ValidFrom.ToString("yyyy-MM-dd");
+                pbstrInfoContent = cert.ValidFrom.ToString("yyyy-MM-dd");
             }
             else if (bstrInfoType.Equals("CertTimeOut"))
             {
-                pbstrInfoContent = cc.ValidTo.ToString("yyyy-MM-dd");
+                pbstrInfoContent = cert.ValidTo.ToString("yyyy-MM-dd");
             }
             else if (bstrInfoType.Equals("SubjectDN"))
             {
-                pbstrInfoContent = cc.Subject;
+                pbstrInfoContent = cert.Subject;
             }
             else if (bstrInfoType.Equals("IssuerDN"))
             {
-                pbstrInfoContent = cc.Issuer;
+                pbstrInfoContent = cert.Issuer;
             }
             else if (bstrInfoType.Equals("OrganizationCode"))
             {
-                string subject = cc.Subject;
+                string subject = cert.Subject;
                 if (subject.Contains("OU"))
                 {
                     string subjectNew = subject + ",";
@@ -281,7 +281,7 @@ namespace alleto
             }
             else if (bstrInfoType.Equals("EnterpriseName"))
             {
-                string subject = cc.Subject;
+                string subject = cert.Subject;
                 if (subject.Contains("Organizational"))
                 {
                     string subjectNew = subject + ",";
@@ -297,7 +297,7 @@ namespace alleto
             }
             else if (bstrInfoType.Equals("PersonalIDNum"))
             {
-                string subject = cc.Subject;
+                string subject = cert.Subject;
                 if (subject.Contains("Personal"))
                 {
                     string subjectNew = subject + ",";
@@ -313,7 +313,7 @@ namespace alleto
             }
             else if (bstrInfoType.Equals("PersonalName"))
             {
-                string subject = cc.Subject;
+                string subject = cert.Subject;
                 if (subject.Contains("Personal"))
                 {
                     string subjectNew = subject + ",";
@@ -353,10 +353,10 @@ namespace alleto
                 addSignToFile(bstrSourceFilePath, bstrSignedFilePath, signed);
                 pbSuccess = true;
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                errorMsg = e1.Message;
-                Log.WriteLog("对文件进行签名出现错误:" + e1.Message);
+                errorMsg = e.Message;
+                Log.WriteLog("对文件进行签名出现错误:" + e.Message);
             }
         }
         /// <summary>
@@ -395,9 +395,9 @@ namespace alleto
                     {
                         PTALib.Certificates certList = iTrusPTA.GetCertsFromSignStr(signed, 1);
                         Log.WriteLog("从文件签名中获取的证书个数:" + certList.Count);
-                        PTALib.Certificate m4 = (PTALib.Certificate)certList[1];
-                        Log.WriteLog("文件签名中获取证书DN:" + m4.Subject);
-                        pbstrCertDN = pbstrCertDN + m4.Subject;
+                        PTALib.Certificate signerCert = (PTALib.Certificate)certList[1];
+                        Log.WriteLog("文件签名中获取证书DN:" + signerCert.Subject);
+                        pbstrCertDN = pbstrCertDN + signerCert.Subject;
                         if (i > 1)
                         {
                             pbstrCertDN = pbstrCertDN + "&&&";
@@ -413,10 +413,10 @@ namespace alleto
                     }
                 }
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                errorMsg = e2.Message;
-                Log.WriteLog("文件签名验证:" + e2.Message);
+                errorMsg = e.Message;
+                Log.WriteLog("文件签名验证:" + e.Message);
             }
         }
 
@@ -460,12 +460,10 @@ namespace alleto
             using (FileStream fs = new FileStream(bstrSignedFile, FileMode.Open))
             using (FileStream fsWrite = System.IO.File.Open(bstrSourceFile, FileMode.Create))
             {
-                long fileLength = fs.Length;
                 if (signSize > 0)
                 {
                     byte[] buffer = new byte[signSize];
                     fs.Read(buffer, 0, signSize);
-                    buffer = null;
                 }
                 byte[] bytes = new byte[1024000];
                 while (true)
@@ -576,9 +574,9 @@ namespace alleto
                 byte[] p7 = topCert.signP7(Encoding.UTF8.GetBytes(bstrSourceData));
                 pbstrSignature = Convert.ToBase64String(p7);
             }
-            catch (Exception e6)
+            catch (Exception e)
             {
-                errorMsg = e6.Message;
+                errorMsg = e.Message;
             }
         }
 
@@ -606,9 +604,9 @@ namespace alleto
                     errorMsg = "签名验证失败.";
                 }
             }
-            catch (Exception e7)
+            catch (Exception e)
             {
-                errorMsg = e7.Message;
+                errorMsg = e.Message;
             }
         }
 
@@ -630,9 +628,9 @@ namespace alleto
                     errorMsg = "签名验证失败.";
                 }
             }
-            catch (Exception e5)
+            catch (Exception e)
             {
-                errorMsg = e5.Message;
+                errorMsg = e.Message;
             }
         }
 
@@ -648,8 +646,7 @@ namespace alleto
                 Pkcs7 pkcs7 = new Pkcs7(bstrSignature);
                 if (nDataType == 1)
                 {
-                    var buf = GetInstanceField(typeof(Pkcs7), pkcs7, "contentMsg");
-                    pbstInfoContent = (string)buf;
+                    pbstInfoContent = (string)GetInstanceField(typeof(Pkcs7), pkcs7, "contentMsg");
                 }
                 else if (nDataType == 2)
                 {
@@ -662,10 +659,10 @@ namespace alleto
                     Log.WriteLog(errorMsg);
                 }
             }
-            catch (Exception e7)
+            catch (Exception e)
             {
-                errorMsg = e7.Message;
-                Log.WriteLog("从签名中获取数据异常:" + e7.Message);
+                errorMsg = e.Message;
+                Log.WriteLog("从签名中获取数据异常:" + e.Message);
             }
         }
 
@@ -711,9 +708,9 @@ namespace alleto
                     Log.WriteLog(errorMsg);
                 }
             }
-            catch (Exception e3)
+            catch (Exception e)
             {
-                errorMsg = e3.Message;
+                errorMsg = e.Message;
             }
         }
         /// <summary>
@@ -730,14 +727,12 @@ namespace alleto
                 
                 char[] rText = text.ToCharArray();
                 Array.Reverse(rText);
-                string sRet = new string(rText);
-                
-                pbstrEncryptedData = sRet;
+                pbstrEncryptedData = new string(rText);
             }
-            catch (Exception e4)
+            catch (Exception e)
             {
-                errorMsg = e4.Message;
-                Log.WriteLog("字符串解密异常:" + e4.Message);
+                errorMsg = e.Message;
+                Log.WriteLog("字符串解密异常:" + e.Message);
             }
         }
         /// <summary>
@@ -766,11 +761,11 @@ namespace alleto
                     string fileKey = Convert.ToBase64String(keyBytes);
                     Log.WriteLog("已生成文件密钥");
                     //加密
-                    string hexBase64 = BitConverter.ToString(keyBytes).Replace("-", "");
+                    string hexKey = BitConverter.ToString(keyBytes).Replace("-", "");
                     SM4Utils sm4 = new SM4Utils();
-                    sm4.secretKey = hexBase64;
+                    sm4.secretKey = hexKey;
                     sm4.hexString = true;
-                    sm4.iv = hexBase64;//测试选用ECB就不用这个了
+                    sm4.iv = hexKey;//测试选用ECB就不用这个了
 
 
                     Log.WriteLog("开始使用SM4对文件[" + bstrSourceFilePath + "]进行加密");
@@ -790,9 +785,9 @@ namespace alleto
                     }
                 }
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                errorMsg = e2.Message;
+                errorMsg = e.Message;
                 Log.WriteLog("文件加密出现异常!!");
             }
         }
@@ -809,20 +804,18 @@ namespace alleto
             pbSuccess = false;
             try
             {
-                string key = "";
-
                 //还原收到的key
                 char[] rText = bstrEncryptedKey.ToCharArray();
                 Array.Reverse(rText);
                 byte[] keyBase64 = Convert.FromBase64String(new string(rText));
-                key = System.Text.Encoding.UTF8.GetString(keyBase64);
+                string key = System.Text.Encoding.UTF8.GetString(keyBase64);
 
                 Log.WriteLog("已还原解密的key");
 
-                string hexBase64 = BitConverter.ToString(Convert.FromBase64String(key)).Replace("-", "");
+                string hexKey = BitConverter.ToString(Convert.FromBase64String(key)).Replace("-", "");
                 Log.WriteLog("开始对文件进行解密");
                 SM4Utils sm4 = new SM4Utils();
-                sm4.secretKey = hexBase64;
+                sm4.secretKey = hexKey;
                 sm4.hexString = true;
 
                 //使用C#的文件解密方式
@@ -834,10 +827,10 @@ namespace alleto
                 fsWrite.Close();
                 pbSuccess = true;
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                errorMsg = e1.Message;
-                Log.WriteLog("文件解密出现异常:" + e1.Message);
+                errorMsg = e.Message;
+                Log.WriteLog("文件解密出现异常:" + e.Message);
             }
         }
         /// <summary>
@@ -871,14 +864,14 @@ namespace alleto
                 string key = System.Text.Encoding.UTF8.GetString(keyBase64);
 
                 Log.WriteLog("开始对文件进行解密" + bstrEncryptFilePath);
-                CCertificateClass c1 = new CCertificateClass();
-                c1.DESDecryptFileEx(key, bstrEncryptFilePath, bstrSourceFilePath);
+                CCertificateClass secureTool = new CCertificateClass();
+                secureTool.DESDecryptFileEx(key, bstrEncryptFilePath, bstrSourceFilePath);
                 pbSuccess = true;
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
-                errorMsg = e1.Message;
-                Log.WriteLog("文件解密出现异常:" + e1.Message);
+                errorMsg = e.Message;
+                Log.WriteLog("文件解密出现异常:" + e.Message);
             }
         }
 
